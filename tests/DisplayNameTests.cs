@@ -12,10 +12,7 @@ namespace WeaponRename.Tests
             using Host host = Game.Start();
             host.Run("add SwordBronze OneHandedWeapon Swords Bronze sword");
             host.Run("add Hammer Tool None Hammer");
-            host.Run("hold LeftShift");
-            host.Run("rightclick inv1");
-            host.Run("type Frostfang");
-            host.Run("click Rename");
+            Game.RenameFirst(host, "Frostfang");
 
             string renamed = host.Run("names inv1");
             Assert.Contains("tooltip title: Frostfang", renamed);

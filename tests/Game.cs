@@ -31,6 +31,15 @@ namespace WeaponRename.Tests
             return new Host();
         }
 
+        /// <summary>Renames the item in inv1 through the panel, as a player does.</summary>
+        internal static void RenameFirst(Host host, string name)
+        {
+            foreach (string action in new[] { "hold LeftShift", "rightclick inv1", "type " + name, "click Rename" })
+            {
+                host.Run(action);
+            }
+        }
+
         internal static ItemDrop.ItemData Item(ItemDrop.ItemData.ItemType type, Skills.SkillType skill, string name = "$item_sword", string ammo = "")
         {
             ItemDrop.ItemData item = new ItemDrop.ItemData();

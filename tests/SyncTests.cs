@@ -12,10 +12,7 @@ namespace WeaponRename.Tests
             ZDO zdo = host.You.m_nview.GetZDO();
             host.Run("add SwordBronze OneHandedWeapon Swords Bronze sword");
             Assert.Contains("your shared weapon name: \"Bronze sword\"", host.Run("equip inv1"));
-            host.Run("hold LeftShift");
-            host.Run("rightclick inv1");
-            host.Run("type Frostfang");
-            host.Run("click Rename");
+            Game.RenameFirst(host, "Frostfang");
             Assert.Equal("Frostfang", zdo.GetString(EquippedNameSync.ZdoKey));
             foreach (string action in new[] { "spawn", "hit" })
             {
