@@ -98,7 +98,7 @@ public sealed class Host : IDisposable
             output.Add("refreshed: " + string.Join(", ", refreshed.Distinct()));
         }
 
-        string text = string.Concat(output.Select(printed => printed + Environment.NewLine));
+        string text = string.Concat(output.Distinct().Select(printed => printed + Environment.NewLine));
         output.Clear();
         return text;
     }
@@ -308,6 +308,7 @@ public sealed class Host : IDisposable
                 ? $"panel open, field: \"{panel.Find("InputField").gameObject.GetComponent<InputField>().text}\""
                 : "panel closed",
             ["input"] = GUIManager.InputBlocked ? "game input blocked" : "game input free",
+            ["shared"] = $"your shared weapon name: \"{Shared(You)}\"",
             ["weapon"] = "you hold " + (You.GetCurrentWeapon() != null ? Name(You.GetCurrentWeapon()) : "nothing"),
         };
         foreach (Inventory inventory in new[] { You.m_inventory, Chest.m_inventory, Other.m_inventory })
