@@ -292,20 +292,24 @@ public sealed class Host : IDisposable
         return item;
     }
 
-    private T PanelPart<T>(string name)
+    private static Transform OpenPanel()
     {
         Transform panel = GUIManager.CustomGUIFront.transform.Find("WoodPanel");
-        Transform part = panel != null && panel.gameObject.activeSelf ? panel.Find(name) : null;
+        return panel != null && panel.gameObject.activeSelf ? panel : null;
+    }
+
+    private static T PanelPart<T>(string name)
+    {
+        Transform part = OpenPanel()?.Find(name);
         return part != null ? part.gameObject.GetComponent<T>() : throw new InvalidOperationException($"no open panel with '{name}'");
     }
 
     private Dictionary<object, string> State()
     {
-        Transform panel = GUIManager.CustomGUIFront.transform.Find("WoodPanel");
         Dictionary<object, string> state = new Dictionary<object, string>
         {
-            ["panel"] = panel != null && panel.gameObject.activeSelf
-                ? $"panel open, field: \"{panel.Find("InputField").gameObject.GetComponent<InputField>().text}\""
+            ["panel"] = OpenPanel() != null
+                ? $"panel open, field: \"{PanelPart<InputField>("InputField").text}\""
                 : "panel closed",
             ["input"] = GUIManager.InputBlocked ? "game input blocked" : "game input free",
             ["shared"] = $"your shared weapon name: \"{Shared(You)}\"",

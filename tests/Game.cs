@@ -31,13 +31,15 @@ namespace WeaponRename.Tests
             return new Host();
         }
 
-        /// <summary>Renames the item in inv1 through the panel, as a player does.</summary>
-        internal static void RenameFirst(Host host, string name)
+        /// <summary>Renames the item in inv1 through the panel, as a player does, and returns what the Rename click printed.</summary>
+        internal static string RenameFirst(Host host, string name)
         {
-            foreach (string action in new[] { "hold LeftShift", "rightclick inv1", "type " + name, "click Rename" })
+            foreach (string action in new[] { "hold LeftShift", "rightclick inv1", "type " + name })
             {
                 host.Run(action);
             }
+
+            return host.Run("click Rename");
         }
 
         internal static ItemDrop.ItemData Item(ItemDrop.ItemData.ItemType type, Skills.SkillType skill, string name = "$item_sword", string ammo = "")

@@ -96,10 +96,7 @@ namespace WeaponRename.Tests
         {
             using Host host = Game.Start();
             host.Run("add SwordBronze OneHandedWeapon Swords Bronze sword");
-            host.Run("hold LeftShift");
-            host.Run("rightclick inv1");
-            host.Run("type ");
-            string empty = host.Run("click Rename");
+            string empty = Game.RenameFirst(host, string.Empty);
             Assert.Contains("message: \"Enter a name, or use Reset to restore the default.\"", empty);
             Assert.DoesNotContain("panel closed", empty);
 
