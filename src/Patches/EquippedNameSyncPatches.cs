@@ -33,10 +33,10 @@ namespace WeaponRename.Patches
             }
         }
 
-        [HarmonyPatch(typeof(global::Player), nameof(global::Player.OnSpawned))]
+        [HarmonyPatch(typeof(Player), nameof(Player.OnSpawned))]
         private static class PlayerOnSpawnedPatch
         {
-            private static void Postfix(global::Player __instance)
+            private static void Postfix(Player __instance)
             {
                 if (__instance != Player.m_localPlayer)
                 {
@@ -55,7 +55,7 @@ namespace WeaponRename.Patches
             {
                 // Only hits by the local player on players trigger this, and it runs before the
                 // damage is processed, so the shared key matches the current weapon.
-                if (!(__instance is global::Player)
+                if (!(__instance is Player)
                     || hit == null
                     || hit.GetAttacker() != Player.m_localPlayer)
                 {
