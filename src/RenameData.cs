@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace WeaponRename
 {
     /// <summary>
@@ -80,7 +82,7 @@ namespace WeaponRename
 
             if (item.m_customData == null)
             {
-                item.m_customData = new System.Collections.Generic.Dictionary<string, string>();
+                item.m_customData = new Dictionary<string, string>();
             }
 
             string trimmed = name?.Trim() ?? string.Empty;

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using HarmonyLib;
 
 namespace WeaponRename.Patches
@@ -116,9 +118,9 @@ namespace WeaponRename.Patches
             /// <summary>
             /// This patches every InvokeRoutedRPC overload declared on ZRoutedRpc.
             /// </summary>
-            private static System.Collections.Generic.IEnumerable<System.Reflection.MethodBase> TargetMethods()
+            private static IEnumerable<MethodBase> TargetMethods()
             {
-                foreach (System.Reflection.MethodInfo method in AccessTools.GetDeclaredMethods(typeof(ZRoutedRpc)))
+                foreach (MethodInfo method in AccessTools.GetDeclaredMethods(typeof(ZRoutedRpc)))
                 {
                     if (method.Name == "InvokeRoutedRPC")
                     {
