@@ -58,13 +58,8 @@ namespace WeaponRename
             Skills.SkillType skill = item.m_shared.m_skillType;
             // This relies on the order of SkillType: every value from Swords through Unarmed
             // counts, and Crossbows is checked on its own.
-            if ((skill >= Skills.SkillType.Swords && skill <= Skills.SkillType.Unarmed)
-                || skill == Skills.SkillType.Crossbows)
-            {
-                return true;
-            }
-
-            return false;
+            return (skill >= Skills.SkillType.Swords && skill <= Skills.SkillType.Unarmed)
+                || skill == Skills.SkillType.Crossbows;
         }
 
         private static bool IsListedAmmo(ItemDrop.ItemData item)

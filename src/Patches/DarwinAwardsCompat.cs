@@ -29,8 +29,7 @@ namespace WeaponRename.Patches
             // different positions. Only the first match is rewritten.
             for (int i = 0; i < args.Length; i++)
             {
-                string methodName = args[i] as string;
-                if (methodName == null || methodName != DeathRpcName)
+                if (args[i] as string != DeathRpcName)
                 {
                     continue;
                 }
